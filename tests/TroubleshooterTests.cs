@@ -54,6 +54,30 @@ namespace Tests
         }
 
         [Fact]
+        public void Keys_with_no_default_value_are_repaired()
+        {
+            var store = new Store();
+            var types = new[] { ("exe", "exefile", Open), ("pif", "piffile", Open), ("com", "comfile", Open), ("scr", "scrfile", "\"%1\" /S") };
+            store.Seed(@"HKCR\exefile\shell\runas\command");
+            foreach (var (ext, type, _) in types)
+            {
+                store.Seed($@"HKCR\{type}\shell\open\command");
+                store.Seed($@"HKCR\.{ext}");
+                store.Seed($@"HKLM\SOFTWARE\Classes\.{ext}");
+            }
+
+            Repair(store);
+
+            Assert.Equal(Open, store.Read(@"HKCR\exefile\shell\runas\command"));
+            foreach (var (ext, type, command) in types)
+            {
+                Assert.Equal(command, store.Read($@"HKCR\{type}\shell\open\command"));
+                Assert.Equal(type, store.Read($@"HKCR\.{ext}"));
+                Assert.Equal(type, store.Read($@"HKLM\SOFTWARE\Classes\.{ext}"));
+            }
+        }
+
+        [Fact]
         public void WriteToFile_replaces_Stat_txt_even_when_read_only()
         {
             string stat = Path.Combine(Path.GetTempPath(), "Stat.txt");

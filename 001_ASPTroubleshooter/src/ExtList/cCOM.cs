@@ -25,9 +25,7 @@ namespace ASP_Troubleshooter.ExtList
                     bCOMRootFileNeeded = true;
                     return bCOMRootFileNeeded;
                 }
-                // A key with no default value makes GetValue return null, so ToString throws and
-                // the method reports false.
-                String data = subKey.GetValue("").ToString();
+                String data = subKey.GetValue("", "").ToString();
                 // The comparison lowercases the stored value, so a stored value differing only in
                 // case is accepted.
                 if (!data.ToLower().Equals("\"%1\" %*"))
@@ -64,7 +62,7 @@ namespace ASP_Troubleshooter.ExtList
                         subKey.SetValue("", "\"%1\" %*", Microsoft.Win32.RegistryValueKind.String);
                         bFixed = true;
                     }
-                    else if (!subKey.GetValue("").ToString().ToLower().Equals("\"%1\" %*"))
+                    else if (!subKey.GetValue("", "").ToString().ToLower().Equals("\"%1\" %*"))
                     {
                         // An existing value that already matches is left as is and the method
                         // returns false, so false does not mean failure.
@@ -101,7 +99,7 @@ namespace ASP_Troubleshooter.ExtList
                     return bNeedsCOMRootKeySetting;
                 }
 
-                String data = subKey.GetValue("").ToString();
+                String data = subKey.GetValue("", "").ToString();
                 if (!data.ToLower().Equals("comfile"))
                 {
                     bNeedsCOMRootKeySetting = true;
@@ -135,7 +133,7 @@ namespace ASP_Troubleshooter.ExtList
                         subKey.SetValue("", "comfile", Microsoft.Win32.RegistryValueKind.String);
                         bFixed = true;
                     }
-                    else if (!subKey.GetValue("").ToString().ToLower().Equals("comfile"))
+                    else if (!subKey.GetValue("", "").ToString().ToLower().Equals("comfile"))
                     {
                         subKey.SetValue("", "comfile", Microsoft.Win32.RegistryValueKind.String);
                         bFixed = true;
@@ -170,7 +168,7 @@ namespace ASP_Troubleshooter.ExtList
                     return bNeedsLMKeySetting;
                 }
 
-                String data = subKey.GetValue("").ToString();
+                String data = subKey.GetValue("", "").ToString();
                 if (!data.ToLower().Equals("comfile"))
                 {
                     bNeedsLMKeySetting = true;
@@ -201,7 +199,7 @@ namespace ASP_Troubleshooter.ExtList
                     subKey.SetValue("", "comfile", Microsoft.Win32.RegistryValueKind.String);
                     bFixed = true;
                 }
-                else if (!subKey.GetValue("").ToString().ToLower().Equals("comfile"))
+                else if (!subKey.GetValue("", "").ToString().ToLower().Equals("comfile"))
                 {
                     subKey.SetValue("", "comfile", Microsoft.Win32.RegistryValueKind.String);
                     bFixed = true;

@@ -25,7 +25,7 @@ namespace ASP_Troubleshooter.ExtList
                 }
                 else
                 {
-                    if (!key.GetValue("").ToString().ToLower().Equals("\"%1\" %*"))
+                    if (!key.GetValue("", "").ToString().ToLower().Equals("\"%1\" %*"))
                     {
                         bRet = true;
                     }
@@ -41,9 +41,7 @@ namespace ASP_Troubleshooter.ExtList
                     }
                     else
                     {
-                        // A missing default value under runas throws. That leaves bRet false, even
-                        // though the open key already passed the check.
-                        if (!key2.GetValue("").ToString().ToLower().Equals("\"%1\" %*"))
+                        if (!key2.GetValue("", "").ToString().ToLower().Equals("\"%1\" %*"))
                         {
                             bRet = true;
                         }
@@ -78,9 +76,7 @@ namespace ASP_Troubleshooter.ExtList
                     }
                     else
                     {
-                        // If the default value is missing, the exception skips the runas repair as
-                        // well, because both repairs share this try block.
-                        if (!key.GetValue("").ToString().ToLower().Equals("\"%1\" %*"))
+                        if (!key.GetValue("", "").ToString().ToLower().Equals("\"%1\" %*"))
                         {
                             key.SetValue("", "\"%1\" %*", RegistryValueKind.String);
                             bRet = true;
@@ -95,7 +91,7 @@ namespace ASP_Troubleshooter.ExtList
                     }
                     else
                     {
-                        if (!key2.GetValue("").ToString().ToLower().Equals("\"%1\" %*"))
+                        if (!key2.GetValue("", "").ToString().ToLower().Equals("\"%1\" %*"))
                         {
                             key2.SetValue("", "\"%1\" %*", RegistryValueKind.String);
                             bRet = true;
@@ -122,7 +118,7 @@ namespace ASP_Troubleshooter.ExtList
                 }
                 else
                 {
-                    if (!key.GetValue("").ToString().ToLower().Equals("exefile"))
+                    if (!key.GetValue("", "").ToString().ToLower().Equals("exefile"))
                     {
                         bRet = true;
                     }
@@ -155,7 +151,7 @@ namespace ASP_Troubleshooter.ExtList
                     }
                     else
                     {
-                        if (!key.GetValue("").ToString().ToLower().Equals("exefile"))
+                        if (!key.GetValue("", "").ToString().ToLower().Equals("exefile"))
                         {
                             key.SetValue("", "exefile", RegistryValueKind.String);
                             bRet = true;
@@ -181,7 +177,7 @@ namespace ASP_Troubleshooter.ExtList
                 }
                 else
                 {
-                    if (!key.GetValue("").ToString().ToLower().Equals("exefile"))
+                    if (!key.GetValue("", "").ToString().ToLower().Equals("exefile"))
                     {
                         bRet = true;
                     }
@@ -214,7 +210,7 @@ namespace ASP_Troubleshooter.ExtList
                     }
                     else
                     {
-                        if (!key.GetValue("").ToString().ToLower().Equals("exefile"))
+                        if (!key.GetValue("", "").ToString().ToLower().Equals("exefile"))
                         {
                             key.SetValue("", "exefile", RegistryValueKind.String);
                             bRet = true;

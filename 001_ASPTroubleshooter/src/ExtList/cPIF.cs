@@ -21,11 +21,9 @@ namespace ASP_Troubleshooter.ExtList
                 }
                 else
                 {
-                    // A default value that is missing makes GetValue return null, and ToString
-                    // then throws. The catch block swallows that, so the method returns false and
-                    // reports that no repair is needed. The comparison is lower-cased, so a value
-                    // that differs only in case counts as correct.
-                    if (!key.GetValue("").ToString().ToLower().Equals("\"%1\" %*"))
+                    // The comparison is lower-cased, so a value that differs only in case counts
+                    // as correct.
+                    if (!key.GetValue("", "").ToString().ToLower().Equals("\"%1\" %*"))
                     {
                         bRet = true;
                     }
@@ -60,9 +58,7 @@ namespace ASP_Troubleshooter.ExtList
                     }
                     else
                     {
-                        // A missing default value throws here, and the catch block skips the
-                        // repair.
-                        if (!key.GetValue("").ToString().ToLower().Equals("\"%1\" %*"))
+                        if (!key.GetValue("", "").ToString().ToLower().Equals("\"%1\" %*"))
                         {
                             key.SetValue("", "\"%1\" %*", RegistryValueKind.String);
                             bRet = true;
@@ -92,7 +88,7 @@ namespace ASP_Troubleshooter.ExtList
                 }
                 else
                 {
-                    if (!key.GetValue("").ToString().ToLower().Equals("piffile"))
+                    if (!key.GetValue("", "").ToString().ToLower().Equals("piffile"))
                     {
                         bRet = true;
                     }
@@ -124,7 +120,7 @@ namespace ASP_Troubleshooter.ExtList
                 }
                 else
                 {
-                    if (!key.GetValue("").ToString().ToLower().Equals("piffile"))
+                    if (!key.GetValue("", "").ToString().ToLower().Equals("piffile"))
                     {
                         key.SetValue("", "piffile", RegistryValueKind.String);
                         bRet = true;
@@ -154,7 +150,7 @@ namespace ASP_Troubleshooter.ExtList
                 }
                 else
                 {
-                    if (!key.GetValue("").ToString().ToLower().Equals("piffile"))
+                    if (!key.GetValue("", "").ToString().ToLower().Equals("piffile"))
                     {
                         bRet = true;
                     }
@@ -184,7 +180,7 @@ namespace ASP_Troubleshooter.ExtList
                 }
                 else
                 {
-                    if (!key.GetValue("").ToString().ToLower().Equals("piffile"))
+                    if (!key.GetValue("", "").ToString().ToLower().Equals("piffile"))
                     {
                         key.SetValue("", "piffile", RegistryValueKind.String);
                         bRet = true;

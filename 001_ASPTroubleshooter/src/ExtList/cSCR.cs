@@ -23,9 +23,7 @@ namespace ASP_Troubleshooter.ExtList
                     return bSettingNeeded;
                 }
 
-                // A missing default value makes GetValue return null, so ToString throws and the
-                // method reports false.
-                String data = subKey.GetValue("").ToString();
+                String data = subKey.GetValue("", "").ToString();
 
                 // The expected value is compared in lowercase, so the stored "/S" written by the
                 // setter matches "/s" here.
@@ -64,7 +62,7 @@ namespace ASP_Troubleshooter.ExtList
                         subKey.SetValue("", "\"%1\" /S", Microsoft.Win32.RegistryValueKind.String);
                         bFixed = true;
                     }
-                    else if (!subKey.GetValue("").ToString().ToLower().Equals("\"%1\" /s"))
+                    else if (!subKey.GetValue("", "").ToString().ToLower().Equals("\"%1\" /s"))
                     {
                         subKey.SetValue("", "\"%1\" /S", Microsoft.Win32.RegistryValueKind.String);
                         bFixed = true;
@@ -100,7 +98,7 @@ namespace ASP_Troubleshooter.ExtList
                     return bNeedsSCRRootKeySetting;
                 }
 
-                String data = subKey.GetValue("").ToString();
+                String data = subKey.GetValue("", "").ToString();
 
                 if (!data.ToLower().Equals("scrfile"))
                 {
@@ -138,7 +136,7 @@ namespace ASP_Troubleshooter.ExtList
                         subKey.SetValue("", "scrfile", Microsoft.Win32.RegistryValueKind.String);
                         bFixed = true;
                     }
-                    else if (!subKey.GetValue("").ToString().ToLower().Equals("scrfile"))
+                    else if (!subKey.GetValue("", "").ToString().ToLower().Equals("scrfile"))
                     {
                         subKey.SetValue("", "scrfile", Microsoft.Win32.RegistryValueKind.String);
                         bFixed = true;
@@ -171,7 +169,7 @@ namespace ASP_Troubleshooter.ExtList
                     return bNeedsLMKeySetting;
                 }
 
-                String data = subKey.GetValue("").ToString();
+                String data = subKey.GetValue("", "").ToString();
                 if (!data.ToLower().Equals("scrfile"))
                 {
                     bNeedsLMKeySetting = true;
@@ -204,7 +202,7 @@ namespace ASP_Troubleshooter.ExtList
                         subKey.SetValue("", "scrfile", Microsoft.Win32.RegistryValueKind.String);
                         bFixed = true;
                     }
-                    else if (!subKey.GetValue("").ToString().ToLower().Equals("scrfile"))
+                    else if (!subKey.GetValue("", "").ToString().ToLower().Equals("scrfile"))
                     {
                         subKey.SetValue("", "scrfile", Microsoft.Win32.RegistryValueKind.String);
                         bFixed = true;
