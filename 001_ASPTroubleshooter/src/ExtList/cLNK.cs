@@ -122,9 +122,7 @@ namespace ASP_Troubleshooter.ExtList
             }
             catch (Exception _Exp)
             {
-                // The message is passed as a format argument, but the format string has no
-                // placeholder. As a result, only the method name is printed.
-                Console.WriteLine("WriteByteDataIntoFile()", _Exp.Message);
+                Console.WriteLine("WriteByteDataIntoFile(): {0}", _Exp.Message);
                 return false;
             }
         }
