@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -75,6 +76,29 @@ namespace Tests
                 Assert.Equal(type, store.Read($@"HKCR\.{ext}"));
                 Assert.Equal(type, store.Read($@"HKLM\SOFTWARE\Classes\.{ext}"));
             }
+        }
+
+        [Fact]
+        public void Installed_product_is_started_once_with_sco_and_the_repairs_go_on()
+        {
+            var store = new Store();
+            store.Seed(@"HKCU\Software\Drarotec\Advanced System Protector", "InstalledPath", Store.Bin);
+
+            string output = Repair(store);
+
+            Assert.Single(Regex.Matches(output, "started with: sco\n"));
+            Assert.Equal("piffile", store.Read(@"HKCR\.pif"));
+        }
+
+        [Fact]
+        public void Missing_product_is_reported_and_the_repairs_go_on()
+        {
+            var store = new Store();
+
+            string output = Repair(store);
+
+            Assert.Contains("not installed on your system.", output);
+            Assert.Equal("piffile", store.Read(@"HKCR\.pif"));
         }
 
         [Fact]
