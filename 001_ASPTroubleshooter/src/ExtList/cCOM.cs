@@ -16,9 +16,7 @@ namespace ASP_Troubleshooter.ExtList
             bool bCOMRootFileNeeded = false;
             try
             {
-                // The key is opened writable, so this check needs write access to the key; a
-                // denied open lands in the catch and reports nothing needed.
-                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"comfile\shell\open\command", true);
+                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"comfile\shell\open\command", false);
                 
                 if (subKey == null)
                 {
@@ -92,7 +90,7 @@ namespace ASP_Troubleshooter.ExtList
             
             try
             {
-                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(".com", true);
+                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(".com", false);
                 if (subKey == null)
                 {
                     bNeedsCOMRootKeySetting = true;
@@ -158,9 +156,7 @@ namespace ASP_Troubleshooter.ExtList
 
             try
             {
-                // Writing here needs administrator rights; without them the open throws and the
-                // method reports false.
-                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\.com", true);
+                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\.com", false);
 
                 if (subKey == null)
                 {

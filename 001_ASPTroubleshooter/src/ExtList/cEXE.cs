@@ -18,7 +18,7 @@ namespace ASP_Troubleshooter.ExtList
             bool bRet = false;
             try
             {
-                RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("exefile\\shell\\open\\command", true);
+                RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("exefile\\shell\\open\\command", false);
                 if (key == null)
                 {
                     bRet = true;
@@ -34,7 +34,7 @@ namespace ASP_Troubleshooter.ExtList
                 // wrong makes the result true.
                 if (!bRet)
                 {
-                    RegistryKey key2 = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("exefile\\shell\\runas\\command", true);
+                    RegistryKey key2 = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("exefile\\shell\\runas\\command", false);
                     if (key2 == null)
                     {
                         bRet = true;
@@ -111,7 +111,7 @@ namespace ASP_Troubleshooter.ExtList
             
             try
             {
-                RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(".exe", true);
+                RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(".exe", false);
                 if (key == null)
                 {
                     bRet = true;
@@ -170,7 +170,7 @@ namespace ASP_Troubleshooter.ExtList
             bool bRet = false;
             try
             {
-                RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\.exe", true);
+                RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\.exe", false);
                 if (key == null)
                 {
                     bRet = true;

@@ -14,7 +14,7 @@ namespace ASP_Troubleshooter.ExtList
             bool bRet = false;
             try
             {
-                RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("piffile\\shell\\open\\command", true);
+                RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("piffile\\shell\\open\\command", false);
                 if (key == null)
                 {
                     bRet = true;
@@ -81,7 +81,7 @@ namespace ASP_Troubleshooter.ExtList
             bool bRet = false;
             try
             {
-                RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(".pif", true);
+                RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(".pif", false);
                 if (key == null)
                 {
                     bRet = true;
@@ -143,7 +143,7 @@ namespace ASP_Troubleshooter.ExtList
             bool bRet = false;
             try
             {
-                RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\.pif", true);
+                RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\.pif", false);
                 if (key == null)
                 {
                     bRet = true;

@@ -13,9 +13,7 @@ namespace ASP_Troubleshooter.ExtList
             bool bSettingNeeded = false;
             try
             {
-                // The key is opened writable; a denied open throws and the method reports that no
-                // setting is needed.
-                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"scrfile\shell\open\command", true);
+                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"scrfile\shell\open\command", false);
 
                 if (subKey == null)
                 {
@@ -90,7 +88,7 @@ namespace ASP_Troubleshooter.ExtList
             bool bNeedsSCRRootKeySetting = false;
             try
             {
-                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(".scr", true);
+                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(".scr", false);
 
                 if (subKey == null)
                 {
@@ -159,9 +157,7 @@ namespace ASP_Troubleshooter.ExtList
             bool bNeedsLMKeySetting = false;
             try
             {
-                // Needs administrator rights to open writable; otherwise the exception is caught
-                // and false is returned.
-                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\.scr", true);
+                Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\.scr", false);
 
                 if (subKey == null)
                 {
