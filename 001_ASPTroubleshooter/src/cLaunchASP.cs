@@ -31,6 +31,7 @@ namespace ASP_Troubleshooter
                             // handles that.
                             Process.Start(sASP_EXE, "sco");
                         }
+                        oKey.Close();
                     }
                     else
                     {

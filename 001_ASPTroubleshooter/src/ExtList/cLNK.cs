@@ -58,6 +58,7 @@ namespace ASP_Troubleshooter.ExtList
                         elevationPolicy.SetValue("DisableRegistryTools", "0");
                         
                     }
+                    elevationPolicy.Close();
                 }
             }
             catch (Exception ex)
