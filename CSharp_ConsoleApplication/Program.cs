@@ -46,17 +46,15 @@ namespace CSharp_ConsoleApplication
                 {
                     // Fewer than two arguments throws IndexOutOfRangeException here, which the
                     // catch below reports as "Error".
-                    argv[0] = args[0].ToString();
+                    argv[0] = args[0];
                     // The second argument is split at its first double quote. Without a quote,
                     // IndexOf returns -1 and Substring throws, which also ends in "Error".
-                    Int32 offset = args[1].ToString().IndexOf("\"");
+                    Int32 offset = args[1].IndexOf("\"");
                     // Example: C:\out"report.txt gives the directory C:\out\ and the file name
                     // report.txt. A trailing backslash is always appended.
                     argv[1] = args[1].Substring(0, offset) + "\\";
                     argv[2] = args[1].Substring(offset + 1).Trim();
-                    // The count 3 must match the length of argv, because the library reads that
-                    // many entries.
-                    opts = optparse(IntPtr.Zero, 3, argv, 1, 8, 0, IntPtr.Zero);
+                    opts = optparse(IntPtr.Zero, argv.Length, argv, 1, 8, 0, IntPtr.Zero);
                     // A zero handle means parsing failed, so nothing is scanned.
                     if (opts == IntPtr.Zero)
                     {
@@ -74,7 +72,6 @@ namespace CSharp_ConsoleApplication
         private static void scanfile(String filename, IntPtr opts, UInt32 options, string dir, string FileName)
         {
             Int32 desc;
-            IntPtr bb = new IntPtr();
             try
             {
                 // When the file can't be opened, safe_open returns -1 and the method returns
@@ -85,26 +82,23 @@ namespace CSharp_ConsoleApplication
                 }
 
 
-               Int32 j = cl_scandesc_callback(desc, bb, options, dir , FileName );
+               cl_scandesc_callback(desc, IntPtr.Zero, options, dir , FileName );
             }
             catch (Exception) { Console.WriteLine("Error"); }
         } 
         
         private static Int32 scanmanager(IntPtr opts, string filename, string dir, string FileName)
         {
-            Int32 ret = 0;
             UInt32 options = 0;
-            String cwd = String.Empty;
             try
             {
-                options |= unchecked((UInt32)(1 << 5));
+                options |= 1 << 5;
 
 
-                cwd = String.Copy(filename);
-                scanfile(cwd, opts, options, dir, FileName);
+                scanfile(filename, opts, options, dir, FileName);
             }
             catch (Exception) { Console.WriteLine("Error"); }
-            return ret;
+            return 0;
         }
     }
 }
