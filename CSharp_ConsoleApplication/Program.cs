@@ -14,7 +14,7 @@ namespace CSharp_ConsoleApplication
         static extern IntPtr optparse(IntPtr cfgfile, Int32 argc, string[] argv, Int32 verbose, Int32 toolmask, Int32 ignore, IntPtr oldopts);
 
         [DllImport("libclamav.dll", EntryPoint = "#30")]
-        static extern Int32 cl_scandesc_callback(Int32 desc, IntPtr scanned, UInt32 scanoptions, string dir, string FileName);
+        static extern Int32 cl_scandesc_callback(Int32 desc, IntPtr scanned, UInt32 scanoptions, string reportDir, string reportName);
 
         [DllImport("libclamav.dll", EntryPoint = "#44275")]
         static extern Int32 safe_open(string path, Int32 flags);
@@ -69,7 +69,7 @@ namespace CSharp_ConsoleApplication
          
         }
 
-        private static void scanfile(String filename, IntPtr opts, UInt32 options, string dir, string FileName)
+        private static void scanfile(String filename, IntPtr opts, UInt32 options, string reportDir, string reportName)
         {
             Int32 desc;
             try
@@ -82,12 +82,12 @@ namespace CSharp_ConsoleApplication
                 }
 
 
-               cl_scandesc_callback(desc, IntPtr.Zero, options, dir , FileName );
+               cl_scandesc_callback(desc, IntPtr.Zero, options, reportDir, reportName);
             }
             catch (Exception) { Console.WriteLine("Error"); }
         } 
         
-        private static Int32 scanmanager(IntPtr opts, string filename, string dir, string FileName)
+        private static Int32 scanmanager(IntPtr opts, string filename, string reportDir, string reportName)
         {
             UInt32 options = 0;
             try
@@ -95,7 +95,7 @@ namespace CSharp_ConsoleApplication
                 options |= 1 << 5;
 
 
-                scanfile(filename, opts, options, dir, FileName);
+                scanfile(filename, opts, options, reportDir, reportName);
             }
             catch (Exception) { Console.WriteLine("Error"); }
             return 0;
