@@ -19,7 +19,7 @@ namespace ASP_Troubleshooter
                 cSCR cScrFile = new cSCR();
                 cPIF cPifFile = new cPIF();
                 cCOM cComFile = new cCOM();
-                cLNK cLNK = new cLNK();
+                cLNK cLnkFile = new cLNK();
                 cLaunchASP oLaunchASP = new cLaunchASP();
 
                 // Each pair passes the "needs repair" result of Get straight into Set, so Set
@@ -43,7 +43,7 @@ namespace ASP_Troubleshooter
                 cScrFile.SetRootKeySetting(cScrFile.GetRootKeySetting());
                 cScrFile.SetLMFileSetting(cScrFile.GetLMFileSetting());
 
-                cLNK.FixLNKAssociation();
+                cLnkFile.FixLNKAssociation();
 
             }
             catch (Exception ex)
@@ -61,10 +61,10 @@ namespace ASP_Troubleshooter
             try
             {
                 string sPath = System.IO.Path.GetTempPath();
-                string sAspInstallPath = System.IO.Path.Combine(sPath, "Stat.txt");
-                if (!File.Exists(sAspInstallPath))
+                string sStatFilePath = System.IO.Path.Combine(sPath, "Stat.txt");
+                if (!File.Exists(sStatFilePath))
                 {
-                    FileStream oFileStream = new FileStream(sAspInstallPath, FileMode.CreateNew, FileAccess.Write);
+                    FileStream oFileStream = new FileStream(sStatFilePath, FileMode.CreateNew, FileAccess.Write);
                     oFileStream.Close();
                     oFileStream.Dispose();
                 }
@@ -72,15 +72,15 @@ namespace ASP_Troubleshooter
                 {
                     // Clears attributes such as read-only before the file is opened for writing.
                     // Without this, opening a read-only file would throw.
-                    File.SetAttributes(sAspInstallPath, System.IO.FileAttributes.Normal);
-                    FileStream oFileStream=System.IO.File.Open(sAspInstallPath, FileMode.Open);
+                    File.SetAttributes(sStatFilePath, System.IO.FileAttributes.Normal);
+                    FileStream oFileStream=System.IO.File.Open(sStatFilePath, FileMode.Open);
                     // Cuts the file to zero length so that the append-mode writer below starts
                     // from an empty file.
                     oFileStream.SetLength(0);
                     oFileStream.Flush();
                     oFileStream.Close();
                 }
-                StreamWriter oStreamWriter = new StreamWriter(sAspInstallPath, true);
+                StreamWriter oStreamWriter = new StreamWriter(sStatFilePath, true);
                 oStreamWriter.Write(sMessage);
                 oStreamWriter.Close();
                 oStreamWriter.Dispose();
