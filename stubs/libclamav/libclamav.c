@@ -14,8 +14,8 @@ extern struct optstruct *optparse(const char *cfgfile, int argc, char **argv, in
 struct optstruct *stub_optparse(const char *cfgfile, int argc, char **argv, int verbose,
                                 int toolmask, int ignore, struct optstruct *oldopts) __asm__("\"#44284\"");
 int stub_safe_open(const char *path, int flags) __asm__("\"#44275\"");
-int stub_scandesc(int desc, unsigned long *scanned, unsigned int scanoptions, const char *dir,
-                  const char *filename) __asm__("\"#30\"");
+int stub_scandesc(int desc, unsigned long *scanned, unsigned int scanoptions,
+                  const char *report_dir, const char *report_name) __asm__("\"#30\"");
 
 struct optstruct *stub_optparse(const char *cfgfile, int argc, char **argv, int verbose,
                                 int toolmask, int ignore, struct optstruct *oldopts)
@@ -31,9 +31,9 @@ int stub_safe_open(const char *path, int flags)
 }
 
 /* Scans desc with the database in CLAMAV_DB_DIR (else libclamav's default) and writes the verdict
- * as one line into dir + filename. */
-int stub_scandesc(int desc, unsigned long *scanned, unsigned int scanoptions, const char *dir,
-                  const char *filename)
+ * as one line into report_dir + report_name. */
+int stub_scandesc(int desc, unsigned long *scanned, unsigned int scanoptions,
+                  const char *report_dir, const char *report_name)
 {
     struct cl_scan_options options = {0};
     struct cl_engine *engine = NULL;
@@ -57,8 +57,8 @@ int stub_scandesc(int desc, unsigned long *scanned, unsigned int scanoptions, co
             *scanned += count;
     }
 
-    char *report = malloc(strlen(dir) + strlen(filename) + 1);
-    strcat(strcpy(report, dir), filename);
+    char *report = malloc(strlen(report_dir) + strlen(report_name) + 1);
+    strcat(strcpy(report, report_dir), report_name);
     for (char *c = report; *c; c++)
         if (*c == '\\')
             *c = '/';
